@@ -184,9 +184,9 @@ namespace SocketWrapper
             if (dicSocket.ContainsKey(ipAdd))
             {
                 if (data.Length < 1000)
-                    logManger[ipAdd].ConsoleMessage($"SEND---->网口:[{ConnectInfo.IpAddress}]  LENGTH:[{data.Length}]  DATA:[{Encoding.ASCII.GetString(data)}]");
+                    logManger[ipAdd].ConsoleMessage($"SEND---->网口:[{ipAdd}]  LENGTH:[{data.Length}]  DATA:[{Encoding.ASCII.GetString(data)}]");
                 else
-                    logManger[ipAdd].ConsoleMessage($"SEND---->网口:[{ConnectInfo.IpAddress}]  LENGTH:[{data.Length}]");
+                    logManger[ipAdd].ConsoleMessage($"SEND---->网口:[{ipAdd}]  LENGTH:[{data.Length}]");
 
                 Socket target = dicSocket[ipAdd];
               return target.Send(data);

@@ -137,7 +137,7 @@ namespace WIFISettingHelper.Language
         {
             System.Globalization.CultureInfo.CurrentCulture = cultureInfo;
             System.Globalization.CultureInfo.CurrentUICulture = cultureInfo;
-            var e = new System.ComponentModel.PropertyChangedEventArgs("item[]");
+            var e = new System.ComponentModel.PropertyChangedEventArgs("Item[]");
             PropertyChanged?.Invoke(this, e);
         }
     }
