@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Concurrent;
 using System.IO;
 using System.Text;
@@ -74,8 +75,8 @@ namespace Tests
         {
             string dir = Path.Combine("Log", "retention-test");
             Directory.CreateDirectory(dir);
-            string old = Path.Combine(dir, System.DateTime.Today.AddDays(-61).ToString("yyyy-MM-dd") + ".log");
-            string recent = Path.Combine(dir, System.DateTime.Today.AddDays(-60).ToString("yyyy-MM-dd") + ".log");
+            string old = Path.Combine(dir, DateTime.Today.AddDays(-61).ToString("yyyy-MM-dd") + ".log");
+            string recent = Path.Combine(dir, DateTime.Today.AddDays(-60).ToString("yyyy-MM-dd") + ".log");
             File.WriteAllText(old, "");
             File.WriteAllText(recent, "");
 
