@@ -38,7 +38,7 @@ namespace Example
 
             var client = new SocketClient();
             client.DataReceived += (s, e) => Console.WriteLine($"SocketClient echo: {Encoding.ASCII.GetString(e.Datas)}");
-            client.Init(new SocketWrapper.SocketInfo { IpAddress = "127.0.0.1", Port = port });
+            client.Init(new SocketInfo { IpAddress = "127.0.0.1", Port = port });
             foreach (string command in commands)
             {
                 client.Send(Encoding.ASCII.GetBytes(command));
