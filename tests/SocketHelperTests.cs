@@ -68,6 +68,39 @@ namespace Tests
         }
 
         [Fact]
+        public async Task DisConnectAndPeerResetAreReportedThenReconnected()
+        {
+            int port = FreePort();
+            var listener = new TcpListener(IPAddress.Loopback, port);
+            listener.Start();
+            var helper = new SocketHelper();
+            var states = new BlockingCollection<bool>();
+            var onBackgroundThread = new BlockingCollection<bool>();
+            helper.State += (s, up) => states.Add(up);
+            helper.DataRecive += (s, data) => onBackgroundThread.Add(Thread.CurrentThread.IsBackground);
+
+            helper.Init("127.0.0.1", port);
+            listener.AcceptSocket();
+            Assert.True(states.TryTake(out bool up, 5000) && up);
+
+            helper.DisConnect();
+            Assert.True(states.TryTake(out bool down, 5000));
+            Assert.False(down);
+            Assert.False(await helper.Send("{\"type\":\"001E\"}"));
+
+            // 重连后的新接收线程照常收数据；对端复位也报告断开
+            Socket peer = Accept(listener, 8000);
+            Assert.True(states.TryTake(out up, 5000) && up);
+            peer.Send(Encoding.ASCII.GetBytes("OK"));
+            Assert.True(onBackgroundThread.TryTake(out bool background, 5000));
+            Assert.True(background);
+            peer.LingerState = new LingerOption(true, 0);
+            peer.Close();
+            Assert.True(states.TryTake(out down, 5000));
+            Assert.False(down);
+        }
+
+        [Fact]
         public void RetriesUntilTheDeviceListens()
         {
             int port = FreePort();

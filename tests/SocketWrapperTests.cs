@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Concurrent;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using DataHelper;
 using SocketWrapper;
 using Xunit;
@@ -46,11 +49,42 @@ namespace Tests
                 client.Dispose();
                 Assert.True(disconnected.TryTake(out string gone, 5000));
                 Assert.Equal("127.0.0.1", gone);
+                Assert.Equal(-1, server.Send("127.0.0.1", Encoding.ASCII.GetBytes("OK")));
             }
             finally
             {
                 client.Dispose();
                 server.Dispose();
+            }
+        }
+
+        [Fact]
+        public void ClientReportsPeerReset()
+        {
+            int port = SocketHelperTests.FreePort();
+            var listener = new TcpListener(IPAddress.Loopback, port);
+            listener.Start();
+            var client = new SocketClient();
+            var disconnected = new BlockingCollection<bool>();
+            var onBackgroundThread = new BlockingCollection<bool>();
+            client.ClientDisconnected += (s, e) => disconnected.Add(true);
+            client.DataReceived += (s, e) => onBackgroundThread.Add(Thread.CurrentThread.IsBackground);
+            try
+            {
+                client.Init(new SocketInfo { IpAddress = "127.0.0.1", Port = port });
+                Socket peer = SocketHelperTests.Accept(listener, 1000);
+                peer.Send(new byte[] { 1 });
+                Assert.True(onBackgroundThread.TryTake(out bool background, 5000));
+                Assert.True(background);
+
+                peer.LingerState = new LingerOption(true, 0);
+                peer.Close();
+                Assert.True(disconnected.TryTake(out _, 5000));
+                Assert.False(client.Connected);
+            }
+            finally
+            {
+                client.Dispose();
             }
         }
 

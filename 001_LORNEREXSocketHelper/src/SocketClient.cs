@@ -64,6 +64,7 @@ namespace LORNEREX.SocketHelper
                     logManger.RecordLog($"**********INIT**************");
                 else
                     logManger.RecordLog($"**********RINIT**************");
+                socketSend?.Close();
                 socketSend = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
 
                 #region 设置KeepAlive
@@ -86,7 +87,9 @@ namespace LORNEREX.SocketHelper
                 logManger.RecordLog($"Conn----网口:[{ConnectInfo.ServerIpAddress}]-{ConnectInfo.Port}   Connect");
                 //连接成功
                 OnClientConnected(this, ConnectInfo);
+                isReceiving = true;
                 _receiveTd = new Thread(Receive);
+                _receiveTd.IsBackground = true;
                 _receiveTd.Start();
             }
             catch (Exception e)
@@ -144,8 +147,14 @@ namespace LORNEREX.SocketHelper
                 catch (Exception E)
                 {
                     logManger.RecordError(E);
-                    // After a read error the loop waits and tries again rather than ending the
-                    // thread.
+                    // A read that fails because the peer reset the link ends the thread with a
+                    // disconnect event, so the owner's loop reconnects; other errors are retried
+                    // after five seconds.
+                    if (_receiveTd == Thread.CurrentThread && isReceiving && !socketSend.Connected)
+                    {
+                        OnClientDisconnected(this, ConnectInfo);
+                        return;
+                    }
                     Thread.Sleep(5000);
                 }
             }
@@ -188,13 +197,14 @@ namespace LORNEREX.SocketHelper
         public void Dispose()
         {
             // Stops the receive loop after its current read; closing the socket makes a blocked
-            // Receive throw.
+            // Receive throw. The disconnect event lets the owner's loop reconnect.
             isReceiving = false;
             if (socketSend != null)
             {
                 socketSend.Close();
                 socketSend = null;
             }
+            OnClientDisconnected(this, ConnectInfo);
         }
         #endregion
 

@@ -125,9 +125,9 @@ namespace LORNEREX.SocketHelper
                 // Commands are encoded as ASCII, so any non-ASCII character becomes '?'.
                 byte[] byteArray = Encoding.ASCII.GetBytes(str);
 
-                // The client's -1 return is ignored, so true here does not confirm the bytes were
-                // sent.
-                socketClients.Send(byteArray);
+                // The client returns -1 when disconnected or when the send fails.
+                if (socketClients.Send(byteArray) == -1)
+                    return false;
             }
             catch (Exception e)
             {

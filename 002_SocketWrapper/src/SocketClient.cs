@@ -65,6 +65,7 @@ namespace SocketWrapper
                 #endregion
 
                 #region 连接
+                socketSend?.Close();
                 socketSend = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
 
                 //设置长连检测时间 调试时间超时也会导致挂掉,非正常状态下验证该设置
@@ -89,6 +90,7 @@ namespace SocketWrapper
 
                 #region 开启监听线程
                 _receiveTd = new Thread(Receive);
+                _receiveTd.IsBackground = true;
                 _receiveTd.Start();
                 #endregion
 
@@ -99,6 +101,7 @@ namespace SocketWrapper
                 // check Connected. If the failure comes before the logger is created, logManger is
                 // null here.
                 logManger.ConsoleMessageError(ex);
+                socketSend?.Close();
                 return;
             }
 
@@ -112,8 +115,8 @@ namespace SocketWrapper
         /// <param name="o"></param>
         private void Receive(object o)
         {
-            // Loops until Dispose clears isReceiving; a zero-byte read ends the thread at once
-            // instead.
+            // Loops until Dispose clears isReceiving; a zero-byte read or a reset by the peer ends
+            // the thread with a disconnect event instead.
             while (isReceiving)
             {
                 try
@@ -154,9 +157,14 @@ namespace SocketWrapper
                 }
                 catch (Exception ex)
                 {
-                    // Any read error is logged and retried after five seconds without raising a
-                    // disconnect.
+                    // A reset by the peer raises the disconnect and ends the thread; other errors are
+                    // retried after five seconds.
                     logManger.ConsoleMessageError(ex);
+                    if (isReceiving && !socketSend.Connected)
+                    {
+                        OnClientDisconnected(this, ConnectInfo);
+                        return;
+                    }
                     Thread.Sleep(5000);
                 }
             }

@@ -1,6 +1,7 @@
 using DataHelper;
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -142,6 +143,9 @@ namespace SocketWrapper
                     {
                         logManger[ipAdd].ConsoleMessage($"Conn----网口:[{ipAdd}]   DisConnect");
                         logManger[ipAdd].ConsoleMessage("*********************DisConnect*********************");
+                        // Drops the closed socket, unless the same IP has already connected again.
+                        socketSend.Close();
+                        ((ICollection<KeyValuePair<string, Socket>>)dicSocket).Remove(new KeyValuePair<string, Socket>(ipAdd, socketSend));
                         OnClientDisconnected(this, new SocketInfo { IpAddress = ipAdd});
                         return;
                     }
@@ -205,9 +209,9 @@ namespace SocketWrapper
                 socketWatch.Close();
                 socketWatch = null;
             }
-            // Closing each client socket ends its receive thread through a failed read. Entries
-            // stay in dicSocket after a client disconnects, so this may also close sockets that
-            // are already closed.
+            // Closing each client socket ends its receive thread through a failed read. A socket
+            // that failed a read stays in dicSocket, so this may also close sockets that are
+            // already closed.
             foreach (var item in dicSocket)
             {
                 item.Value.Close();

@@ -54,14 +54,14 @@ namespace WIFISettingHelper
         /// 逆变器 MQTT HOST
         /// </summary>
         [DisplayName("逆变器 MQTT Host")]
-        [Category("逆变器 MQTT配置")]
+        [Category("逆变器MQTT配置")]
         public string InverterMQTTWIFIHost { get; set; } = "203.0.113.10";
 
         /// <summary>
         /// 逆变器 MQTT 用户名
         /// </summary>
         [DisplayName("逆变器 MQTT 用户名")]
-        [Category("逆变器 MQTT配置")]
+        [Category("逆变器MQTT配置")]
         public string InverterMQTTUserName { get; set; } = "admin";
 
         /// <summary>

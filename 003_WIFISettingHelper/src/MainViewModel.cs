@@ -109,9 +109,9 @@ namespace WIFISettingHelper
                     jsondata["msg"]["crc"] = BB.CommonHelper.ByteHelper.ToHexStrFromByteWithOutEmpty(BB.CommonHelper.CRCHelper.AddCRC16ByString(MQTTconfig.WIFIName + MQTTconfig.WIFIPassword + "ValroRo", true, true).ToArray(), false);
                     string jsonStr = jsondata.ToString();
                     // Send runs on a worker thread to keep the UI responsive. The message below
-                    // only means the send returned; it does not mean the device replied.
-                    await Task.Run(() => Global.SocketHelper.Send(jsonStr));
-                    Global.ShowinfoAndRecord("设置WIFI的账号密码成功", LogType.success);
+                    // means the bytes were sent; it does not mean the device replied.
+                    if (await Task.Run(() => Global.SocketHelper.Send(jsonStr)))
+                        Global.ShowinfoAndRecord("设置WIFI的账号密码成功", LogType.success);
                     // Leaves 1.5 s between commands, so the whole sequence takes at least 6 s.
                     await Task.Delay(1500);
                 }
@@ -125,8 +125,8 @@ namespace WIFISettingHelper
                     jsondata["msg"]["mqttUser"] = MQTTconfig.InverterMQTTUserName;
                     jsondata["msg"]["mqttPwd"] = MQTTconfig.InverterMQTTPassWord;
                     string jsonStr = jsondata.ToString();
-                    await Task.Run(() => Global.SocketHelper.Send(jsonStr));
-                    Global.ShowinfoAndRecord("设置MQTT用户名密码成功", LogType.success);
+                    if (await Task.Run(() => Global.SocketHelper.Send(jsonStr)))
+                        Global.ShowinfoAndRecord("设置MQTT用户名密码成功", LogType.success);
                     await Task.Delay(1500);
                 }
                 {
@@ -137,8 +137,8 @@ namespace WIFISettingHelper
                     jsondata["msg"] = new JObject();
                     jsondata["msg"]["mqttHost"] = MQTTconfig.InverterMQTTWIFIHost;
                     string jsonStr = jsondata.ToString();
-                    await Task.Run(() => Global.SocketHelper.Send(jsonStr));
-                    Global.ShowinfoAndRecord("设置WIFI的host成功", LogType.success);
+                    if (await Task.Run(() => Global.SocketHelper.Send(jsonStr)))
+                        Global.ShowinfoAndRecord("设置WIFI的host成功", LogType.success);
                     await Task.Delay(1500);
                 }
 
@@ -151,8 +151,8 @@ namespace WIFISettingHelper
                     jsondata["dev"] = 1;
                     jsondata["msg"] = new JObject();
                     string jsonStr = jsondata.ToString();
-                    await Task.Run(() => Global.SocketHelper.Send(jsonStr));
-                    Global.ShowinfoAndRecord("发送 重启WIFI模块指令 成功", LogType.success);
+                    if (await Task.Run(() => Global.SocketHelper.Send(jsonStr)))
+                        Global.ShowinfoAndRecord("发送 重启WIFI模块指令 成功", LogType.success);
                     await Task.Delay(1500);
                 }
             }
