@@ -44,7 +44,7 @@ namespace LORNEREX.SocketHelper
             remove => _DataRecive -= value;
         }
         #region 资源释放
-        private SocketClient socketClients = new SocketClient();
+        private SocketClient socketClient = new SocketClient();
         /// <summary>
         /// Stored but not read by any code here; connect and receive calls block without this
         /// limit.
@@ -57,11 +57,11 @@ namespace LORNEREX.SocketHelper
                 ipAddress = _ipAddress;
                 ipPort = _ipPort;
                 timeOut = _timeOut;
-                socketClients = new SocketClient();
-                socketClients.ClientConnected += new SocketEventHandler(ClientConnected);
-                socketClients.ClientDisconnected += new SocketEventHandler(ClientDisconnected);
-                socketClients.DataReceived += new SocketEventHandler(DataReceived);
-                socketClients.Init(new SocketInfo() { Port = ipPort, ServerIpAddress = ipAddress }, true);
+                socketClient = new SocketClient();
+                socketClient.ClientConnected += new SocketEventHandler(ClientConnected);
+                socketClient.ClientDisconnected += new SocketEventHandler(ClientDisconnected);
+                socketClient.DataReceived += new SocketEventHandler(DataReceived);
+                socketClient.Init(new SocketInfo() { Port = ipPort, ServerIpAddress = ipAddress }, true);
                 // Starts the background reconnect loop, which runs for the life of the process.
                 ReInit();
                 return true;
@@ -85,7 +85,7 @@ namespace LORNEREX.SocketHelper
                     {
                         try
                         {
-                            socketClients.Init(new SocketInfo() { Port = ipPort, ServerIpAddress = ipAddress }, true);
+                            socketClient.Init(new SocketInfo() { Port = ipPort, ServerIpAddress = ipAddress }, true);
                         }
                         catch (Exception e)
                         {
@@ -108,7 +108,7 @@ namespace LORNEREX.SocketHelper
             // disconnect event clears ConnectStatus.
             if (ConnectStatus)
             {
-                socketClients.Dispose();
+                socketClient.Dispose();
             }
         }
         #endregion
@@ -126,7 +126,7 @@ namespace LORNEREX.SocketHelper
                 byte[] byteArray = Encoding.ASCII.GetBytes(str);
 
                 // The client returns -1 when disconnected or when the send fails.
-                if (socketClients.Send(byteArray) == -1)
+                if (socketClient.Send(byteArray) == -1)
                     return false;
             }
             catch (Exception e)
