@@ -101,11 +101,11 @@ namespace SocketWrapper
                     #region 开启设备日志记录
                     var log = new LogRunConsole(ipAdd, 60);
                     // A reconnect from the same IP replaces its log object.
-                    logManger.AddOrUpdate(ipAdd, log, (key, oldvalue) => oldvalue = log);
+                    logManger.AddOrUpdate(ipAdd, log, (key, oldvalue) => log);
                     #endregion
 
 
-                    dicSocket.AddOrUpdate(ipAdd, socketSend, (key, oldvalue) => oldvalue = socketSend);
+                    dicSocket.AddOrUpdate(ipAdd, socketSend, (key, oldvalue) => socketSend);
                     logManger[ipAdd].ConsoleMessage($"Conn----网口:[{ipAdd}]   Connect");
                     OnClientConnected(this, new SocketInfo { IpAddress = ipAdd});
 
@@ -192,8 +192,7 @@ namespace SocketWrapper
                 else
                     logManger[ipAdd].ConsoleMessage($"SEND---->网口:[{ipAdd}]  LENGTH:[{data.Length}]");
 
-                Socket target = dicSocket[ipAdd];
-              return target.Send(data);
+                return dicSocket[ipAdd].Send(data);
             }
             return -1;
         }
